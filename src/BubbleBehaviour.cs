@@ -13,7 +13,7 @@ public class BubbleBehaviour : MonoBehaviour
     private void AdjustTextSize()
     {
         Vector2 imageSize = bubbleImage.rect.size;
-        // The computed factor is not applied to anything, so text size is unaffected.
         float scaleFactor = Mathf.Min(imageSize.x, imageSize.y) / 5;
+        bubbleText.fontSize = scaleFactor;
     }
 }
