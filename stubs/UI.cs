@@ -130,7 +130,7 @@ namespace UnityEngine.InputSystem
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { TopLeft, Center }
+    public enum TextAlignmentOptions { Center }
 
     public class TMP_Text : Behaviour
     {
