@@ -11,21 +11,15 @@ public class Ambulancia : MonoBehaviour
     public GameObject burbujilla;
     public FollowSpline fs;
     float t;
-    bool moving;
 
     public void Commence()
     {
         t = 0;
         Drive(spawnDist);
-        moving = true;
     }
 
     void Update()
     {
-        if (!moving)
-        {
-            return;
-        }
         Drive(moveSpeed * Time.deltaTime);
         // Once it has overtaken the car the marker goes; at the road's end the ambulance goes.
         if (burbujilla != null && t * line.length > fs.getPositionInSpline())
