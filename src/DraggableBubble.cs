@@ -15,6 +15,7 @@ public class DraggableBubble : MonoBehaviour
     private Vector2 lastDragPosition;
     private Vector2 releaseVelocity;
     private Vector2 currentVelocity; // The velocity applied to the bubble's current position
+    private bool outOfBounds; // Whether the bubble was out of the Canvas bounds at the last check
     private void Start()
     {
         canvas = FindObjectOfType<Canvas>(); // Find the canvas in the scene
@@ -122,7 +123,7 @@ public class DraggableBubble : MonoBehaviour
         bubbleRectTransform.GetWorldCorners(bubbleCorners); // Get the four corners of the bubble's RectTransform
         Vector3[] canvasCorners = new Vector3[4];
         canvasRectTransform.GetWorldCorners(canvasCorners); // Get the four corners of the Canvas
-        bool outOfBounds = false;
+        outOfBounds = false;
         // Check if any corner of the bubble is outside the Canvas bounds
         foreach (var corner in bubbleCorners)
         {
@@ -137,20 +138,21 @@ public class DraggableBubble : MonoBehaviour
         if (outOfBounds)
         {
             // This runs every frame while out of bounds, so several coroutines may be started; any
-            // of them destroys the bubble.
+            // of them that still finds the bubble out after its wait destroys it.
             StartCoroutine(WaitAndDestroy());
         }
     }
     /// Wait for 2 seconds and destroy the bubble if it hasn't been dragged back in
     private IEnumerator WaitAndDestroy()
     {
-        // The drag state is checked only once at start; dragging back in during the wait does not
-        // cancel destruction.
         if (!isBeingDragged)
         {
             yield return new WaitForSeconds(2f); // Wait for two seconds
 
-            Destroy(gameObject); // Destroy the bubble after the wait
+            if (outOfBounds && !isBeingDragged)
+            {
+                Destroy(gameObject); // Destroy the bubble after the wait
+            }
         }
     }
 }

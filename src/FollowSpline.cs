@@ -95,9 +95,8 @@ public class FollowSpline : MonoBehaviour
             accelValue = accelAction.ReadValue<float>();
             if(accelValue != 0)
             {
-                // Once speed reaches maxSpeed or minSpeed this blocks further input in either
-                // direction, until releasing lets the lerp pull it back toward ogSpeed.
-                if(moveSpeed < maxSpeed && moveSpeed > minSpeed)
+                // At maxSpeed or minSpeed only input back toward the other bound still changes speed.
+                if((moveSpeed < maxSpeed || accelValue < 0) && (moveSpeed > minSpeed || accelValue > 0))
                 {
                     moveSpeed += accelValue * accelSpeed * Time.deltaTime;
                 }

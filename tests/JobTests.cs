@@ -161,6 +161,18 @@ public class JobTests
     {
         s.Frames(60, -1);
         Transform bubble = Bubbles("Mediana").Single();
+        var drag = bubble.GetComponent<DraggableBubble>();
+        // Dragged out and back in within two seconds, it stays.
+        foreach (float x in new[] { 900, bubble.position.x })
+        {
+            var at = new UnityEngine.EventSystems.PointerEventData { position = new Vector2(x, bubble.position.y) };
+            drag.OnPointerDown(at);
+            drag.OnDrag(at);
+            drag.OnPointerUp(at);
+            s.Frames(60);
+        }
+        s.Frames(120);
+        Assert.Single(Bubbles("Mediana"));
         Vector3 from = bubble.position;
         s.Drag(from.x, from.y, from.x + 50, from.y);
         Assert.Equal(from.x + 40 + 1000 / 60f, bubble.position.x, 1);
@@ -239,6 +251,8 @@ public class JobTests
         float distance = s.car.getPositionInSpline();
         s.Frames(60, 0, 1);
         Assert.Equal(40 + AngerLevel.GetAngerLevel(), s.car.getPositionInSpline() - distance, 0);
+        s.Frames(60, 0, -1);
+        Assert.True(s.camera.fieldOfView < 90);
     }
 
     [Fact]
