@@ -61,7 +61,7 @@ public class FollowSpline : MonoBehaviour
             AngerLevel.Call();
             // AngerLevel.GetAngerLevel() indexes the prefab arrays, so each array needs an entry
             // for every anger level it can return.
-            GameObject bubble = Instantiate(medianaBubbles[AngerLevel.GetAngerLevel()], FindObjectOfType<Canvas>().transform);
+            Instantiate(medianaBubbles[AngerLevel.GetAngerLevel()], FindObjectOfType<Canvas>().transform);
         }
         if(offset < 0)
         {
@@ -72,7 +72,7 @@ public class FollowSpline : MonoBehaviour
         {
             lateral = true;
             AngerLevel.Call();
-            GameObject bubble = Instantiate(lateralBubbles[AngerLevel.GetAngerLevel()], FindObjectOfType<Canvas>().transform);
+            Instantiate(lateralBubbles[AngerLevel.GetAngerLevel()], FindObjectOfType<Canvas>().transform);
         }
         if(Mathf.Abs(offset) < 15)
         {
@@ -195,7 +195,7 @@ public class FollowSpline : MonoBehaviour
         if (other.gameObject.CompareTag("Traffic"))
         {
             AngerLevel.Call();
-            GameObject bubble = Instantiate(burbujaCuidao[AngerLevel.GetAngerLevel()], FindObjectOfType<Canvas>().transform);
+            Instantiate(burbujaCuidao[AngerLevel.GetAngerLevel()], FindObjectOfType<Canvas>().transform);
         }
     }
 
