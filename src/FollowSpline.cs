@@ -109,9 +109,9 @@ public class FollowSpline : MonoBehaviour
 
             // Normalised speed 0..1 drives camera pull-back and FOV; e.g. min 10, max 30, speed 20
             // gives 0.5.
-            float newSpeed = Mathf.Clamp((moveSpeed - minSpeed) / (maxSpeed - minSpeed), 0, 1);
-            cam.transform.localPosition = Vector3.Lerp(initialPos.localPosition, endPos.localPosition, newSpeed);
-            cam.fieldOfView = Mathf.Lerp(minFOV, maxFOV, newSpeed);
+            float normalizedSpeed = Mathf.Clamp((moveSpeed - minSpeed) / (maxSpeed - minSpeed), 0, 1);
+            cam.transform.localPosition = Vector3.Lerp(initialPos.localPosition, endPos.localPosition, normalizedSpeed);
+            cam.fieldOfView = Mathf.Lerp(minFOV, maxFOV, normalizedSpeed);
 
             // Subtracted so positive turn input moves toward negative offset.
             offset -= (turnSpeed * turnValue) * Time.deltaTime;
